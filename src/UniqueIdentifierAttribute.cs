@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker attribute with no members; it carries no data of its own.
+/// </summary>
+public class UniqueIdentifierAttribute : PropertyAttribute {}
