@@ -750,7 +750,7 @@ public class GameManager : MonoBehaviour
 
     public void PreloadInterstitial(){
         Calmevia.Ads.PreloadInterstitial(area => {
-            if (area == Calmevia.Ads.Preload.Success) {
+            if (area == Calmevia.Ads.Preload.Successful) {
                 interstitialLoaded = true;
             }
         });
@@ -758,7 +758,7 @@ public class GameManager : MonoBehaviour
 
     public void PreloadRewardedVideo() {
         Calmevia.Ads.PreloadRewardedVideo(area => {
-            if (area == Calmevia.Ads.Preload.Success) {
+            if (area == Calmevia.Ads.Preload.Successful) {
                 rewardedVideoLoaded = true;
             }
         });

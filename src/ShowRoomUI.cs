@@ -233,7 +233,7 @@ public class ShowRoomUI : View
         }
         else AudioManager.instance.ButtonSound();
 
-        if (custom.GetCType() == CType.SKIN)
+        if (custom.GetCType() == CustomizationType.BODY)
         {
             // Clicking the already-selected item changes nothing apart from the sound.
             if (selected[0] != select)

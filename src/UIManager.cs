@@ -598,7 +598,7 @@ public class UIManager : MonoBehaviour {
 		if(GameManager.instance == null) return;
 		if(GameManager.instance.playerController == null) return;
 
-		if(GameManager.instance.playerController.playerState == PlayerController.State.GroundWalk1) {
+		if(GameManager.instance.playerController.playerState == PlayerController.PlayerState.Playing) {
 			Time.timeScale = 0;
 			loadPauseScreen();
 			AudioManager.instance.StopCopterBeat();
@@ -649,7 +649,7 @@ public class UIManager : MonoBehaviour {
 		if(pauseStatus) {
 			paused = DateTime.Now;
 			// Going to the background pauses the run the same way the back button does, but only
-			// while the player is in the GroundWalk1 state.
+			// while the player is in the Playing state.
 			BackButtonPressed();
 		}
 		else {
