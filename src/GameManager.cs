@@ -184,9 +184,9 @@ public class GameManager : MonoBehaviour
         Array.Sort(missions, new Comparator2());
                 
         completedMissionsStr = PlayerPrefs.GetString("MissionsCompleted", String.Empty);
-        // An empty saved string splits into a single empty entry, so completedMissions is never
-        // empty. Each later completion is appended with a leading space.
-        string[] temp = completedMissionsStr.Split(' ');
+        // Each completion is appended with a leading space, so empty entries are dropped and a
+        // fresh save gives no completed missions.
+        string[] temp = completedMissionsStr.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         completedMissions = new string[temp.Length];
 
         for (int i = 0; i < temp.Length; i++)
@@ -297,6 +297,8 @@ public class GameManager : MonoBehaviour
         playerObject = (GameObject)Resources.Load("Prefabs/Player/HelicopterBase", typeof(GameObject));
 
         //ANALYTICS AND ACHIEVEMENTS & LEADERBOARDS
+        // Analytics starts here, before NotificationHelper's Awake logs how the app was opened.
+        Calmevia.Analytics.Init();
         Calmevia.Achievements.Init(null);
         Calmevia.Leaderboards.Init(null);
         Calmevia.Notifications.Init();
@@ -315,8 +317,6 @@ public class GameManager : MonoBehaviour
             PreloadRewardedVideo();
         });
 
-        Calmevia.Analytics.Init();
-
         //check if player preferences stored mute and mutes accordingly
         if (PlayerPrefs.GetInt("Mute", 0) == 1)
             AudioManager.instance.ToggleMute(!AudioManager.instance.mute);
@@ -328,7 +328,7 @@ public class GameManager : MonoBehaviour
         // the saved DateTime binary is reused across sessions.
         long temp = Convert.ToInt64(PlayerPrefs.GetString("interstitalStamp", "-1"));
 
-        if (temp <= -1) {
+        if (temp == -1) {
             timeStampInterstitial = DateTime.Now.AddSeconds(ThirdPartyHelper.instance.parseHelper.interstitialIntitialDelay);
             PlayerPrefs.SetString("interstitalStamp", timeStampInterstitial.ToBinary().ToString());
         } else {
@@ -392,13 +392,13 @@ public class GameManager : MonoBehaviour
             weeklys[2] = Random.Range(0, 2);
             weeklys[3] = Random.Range(0, 2);
         }
+        PlayerPrefs.SetString("WeeklyReward", weeklys[0] + " " + weeklys[1] + " " + weeklys[2] + " " + weeklys[3]);
     }
 
     /// <summary>
-    /// Gives at most one reward per session. The slot is picked from the whole days between the
-    /// stored "rewardAlert" date and today, divided by 7. For example, 9 days picks weeklys[1]. A
-    /// span of 28 days or more, or a negative span below -6 days, is outside 0..3 and throws, and a
-    /// missing key makes Convert.ToInt64 throw.
+    /// Gives at most one reward per session. The slot is picked from the whole days since the
+    /// stored "rewardAlert" date, divided by 7. For example, 9 days picks weeklys[1]. A span of 28
+    /// days or more is outside 0..3 and throws, and a missing key makes Convert.ToInt64 throw.
     /// </summary>
     public void GiveReward() {
 
@@ -406,7 +406,7 @@ public class GameManager : MonoBehaviour
             return;
         
         DateTime then = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("rewardAlert")));
-        TimeSpan span = then.Date - DateTime.Now.Date;
+        TimeSpan span = DateTime.Now.Date - then.Date;
         switch (weeklys[span.Days / 7]) {
             case 0:
                 AddToBank(30);
@@ -558,13 +558,13 @@ public class GameManager : MonoBehaviour
         StartCoroutine(Blending());
         cameraManager.setTarget(player);            // set track target for camera
         AudioManager.instance.PlayCopter();         // start the player's rotor sound
+        startTime          = Time.time;
         playing            = true;
     }
 
     // called when player collides with a hazard
     public void GameOver()
     {
-        uiManager.GameOver();                       // UI behaviours stop
         stageManager.GameOver();                    // halt level elements
         instance.playerController = null;
         // This stops the Blending loop. Start and Revive each begin a new one, so this stop
@@ -575,6 +575,8 @@ public class GameManager : MonoBehaviour
         PlayerPrefs.SetInt("LastMGem", uiManager.gemsCollected);
 
         playing            = false;
+        // Last, so that a free revive the UI starts at once is not undone by the reset above.
+        uiManager.GameOver();                       // UI behaviours stop
     }
 
     // clean up game scene entities 

@@ -27,8 +27,7 @@ public class Missions : View
         // Confirm Button
         confirm.GetComponent<Button>().onClick.AddListener(()=>{
             AcceptCurrentMission();
-            AudioManager.instance.PlaySoundFX(AudioManager.instance.generalButton);
-            SetVisibility(false);
+            GameManager.instance.uiManager.LoadMainFromCustomization();
         });
 
         // Cancel Button
@@ -96,5 +95,6 @@ public class Missions : View
 
     void AcceptCurrentMission()
     {
+        GameManager.instance.CompleteMission();
     }
 }                          // Missions    

@@ -50,7 +50,7 @@ public class NotificationHelper : MonoBehaviour {
         // PlayerPrefs has no long type, so DateTime.ToBinary values are stored as strings; "-1"
         // marks a first run.
         long alert = Convert.ToInt64(PlayerPrefs.GetString("reminderAlert", "-1"));
-        if(alert > -1) {
+        if(alert != -1) {
             reminderAlert = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("reminderAlert")));
         }
         else {
@@ -60,7 +60,7 @@ public class NotificationHelper : MonoBehaviour {
             PlayerPrefs.SetString("reminderAlert", reminderAlert.ToBinary().ToString());
         }
 
-        if(alert > -1) {
+        if(alert != -1) {
             rewardAlert = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("rewardAlert")));
         }
         else {

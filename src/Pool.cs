@@ -21,6 +21,7 @@ public class Pool<T> where T : Component, IPoolable {
   }
 
   public void Add(T item) {
+    if (pooled.Contains(item)) return;
     pooled.Push(item);
     item.OnAddToPool();
   }

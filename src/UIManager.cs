@@ -116,7 +116,7 @@ public class UIManager : MonoBehaviour {
 		// DateTime.ToBinary tick string.
 		long dState = Convert.ToInt64(PlayerPrefs.GetString("sysString", "-1"));
 
-		if (dState > -1)
+		if (dState != -1)
 			dateShown = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("sysString")));
 		else {
 			// On first launch the rate-us clock starts now, so the first prompt waits the full
@@ -199,7 +199,8 @@ public class UIManager : MonoBehaviour {
 			// delay carry across app restarts.
 			PlayerPrefs.SetInt("RateShown", ++timesShown);
 
-			PlayerPrefs.SetString("sysString", DateTime.Now.ToBinary().ToString());
+			dateShown = DateTime.Now;
+			PlayerPrefs.SetString("sysString", dateShown.ToBinary().ToString());
 		}
 	}
 
@@ -526,10 +527,10 @@ public class UIManager : MonoBehaviour {
 		// Set to MainMenu rather than GameOver so OnClick won't restart the run while the continue
 		// screen is up.
 		currentUI = UIType.MainMenu;
-		// Records the score at revival for the session log.
-		scoreRevived = GameManager.instance.score;
-
 		GameManager.instance.Revive();
+
+		// Records the score at revival for the session log, after Revive's StartGame has reset it.
+		scoreRevived = GameManager.instance.score;
 
 		loadContinueScreen();
 
@@ -646,6 +647,7 @@ public class UIManager : MonoBehaviour {
 	}
 
 	void OnApplicationPause (bool pauseStatus) {
+		Calmevia.Analytics.OnPause(pauseStatus);
 		if(pauseStatus) {
 			paused = DateTime.Now;
 			// Going to the background pauses the run the same way the back button does, but only
@@ -728,9 +730,9 @@ public class UIManager : MonoBehaviour {
 
 	IEnumerator ReviveTimer (Image timer) {
 		// The revive offer is skipped when the score is under 10, when the run was already
-		// revived, or on device when a rewarded video is loaded and ads are on; in those cases
+		// revived, or on device when no rewarded video is loaded and ads are on; in those cases
 		// only gem doubling is offered.
-		if(GameManager.instance.score < 10 || revived || (!Application.isEditor && GameManager.instance.rewardedVideoLoaded && ! ThirdPartyHelper.instance.no_ads)) {
+		if(GameManager.instance.score < 10 || revived || (!Application.isEditor && !GameManager.instance.rewardedVideoLoaded && ! ThirdPartyHelper.instance.no_ads)) {
 			timer.transform.parent.GetComponent<CanvasGroup>().alpha = 0;
 			timer.transform.parent.GetComponent<CanvasGroup>().blocksRaycasts = false;
 			doubleGems.SetActive(gemsCollected > 0);

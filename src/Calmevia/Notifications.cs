@@ -29,9 +29,6 @@ namespace Calmevia {
     }
   }
 
-  /// <summary>
-  /// JsonUtility does not serialize dictionaries, so data does not go through the JSON round trip.
-  /// </summary>
   [System.Serializable]
   public class NotificationData {
     public string id;

@@ -47,14 +47,15 @@ namespace UnityEngine {
       return new ConsolePlayer();
     }
 
-    static void Reload(Assembly assembly) {
+    static unsafe void Reload(Assembly assembly) {
       foreach (Type type in assembly.GetTypes()) {
         if (type.ContainsGenericParameters) continue;
         FieldInfo[] fields = type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
           .Where(f => !f.IsLiteral && !f.IsInitOnly).ToArray();
         if (fields.Length == 0) continue;
         foreach (FieldInfo f in fields) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-        type.TypeInitializer?.Invoke(null, null);
+        // Reflection will not run a static constructor twice; its code is called directly instead.
+        if (type.TypeInitializer != null) ((delegate*<void>)type.TypeInitializer.MethodHandle.GetFunctionPointer())();
       }
     }
 
@@ -63,7 +64,7 @@ namespace UnityEngine {
       Time.Advance();
       Action[] due = later.ToArray();
       later.Clear();
-      foreach (Action action in due) action();
+      foreach (Action action in due) MainThread.Run(action);
 
       List<MonoBehaviour> behaviours = Running();
       foreach (MonoBehaviour b in behaviours)
@@ -141,8 +142,8 @@ namespace UnityEngine {
     }
 
     /// <summary>
-    /// Presses the topmost visible element of that name (or path end): its Button if it is enabled
-    /// and interactable, otherwise the nearest click handler above it, as Unity's event system does.
+    /// Presses the topmost visible element of that name: the nearest enabled and interactable
+    /// Button or click handler from it upwards, as Unity's event system does.
     /// </summary>
     public bool Press(string name) {
       GameObject element = Elements().LastOrDefault(e => !e.blocked && Named(e.go, name)).go;
@@ -150,13 +151,17 @@ namespace UnityEngine {
         Console.WriteLine("[player] nothing to press named " + name);
         return false;
       }
-      Button button = element.GetComponent<Button>();
-      if (button != null && button.enabled && button.interactable) {
-        button.onClick.Invoke();
-      } else {
-        IPointerClickHandler handler = null;
-        for (Transform t = element.transform; t != null && handler is null; t = t.parent) handler = t.gameObject.GetComponent<IPointerClickHandler>();
-        handler?.OnPointerClick(new PointerEventData { pointerEnter = element });
+      for (Transform t = element.transform; t != null; t = t.parent) {
+        Button button = t.gameObject.GetComponent<Button>();
+        IPointerClickHandler handler = t.gameObject.GetComponent<IPointerClickHandler>();
+        if (button != null && button.enabled && button.interactable) {
+          MainThread.Run(button.onClick.Invoke);
+          break;
+        }
+        if (handler != null) {
+          MainThread.Run(() => handler.OnPointerClick(new PointerEventData { pointerEnter = element }));
+          break;
+        }
       }
       Frame();
       return true;
@@ -168,7 +173,7 @@ namespace UnityEngine {
         Console.WriteLine("[player] no slider named " + name);
         return false;
       }
-      slider.value = value;
+      MainThread.Run(() => slider.value = value);
       Frame();
       return true;
     }
@@ -181,10 +186,11 @@ namespace UnityEngine {
       foreach (MonoBehaviour b in Running()) if (Alive(b)) Messages.Send(b, message, args);
     }
 
+    /// <summary>An element is named by its path, the end of its path, or the text it shows.</summary>
     static bool Named(GameObject go, string name) {
       string path = go.name;
       for (Transform t = go.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
-      return path == name || path.EndsWith("/" + name);
+      return path == name || path.EndsWith("/" + name) || (go.GetComponent<TMPro.TextMeshProUGUI>()?.text ?? go.GetComponent<Text>()?.text) == name;
     }
 
     /// <summary>The visible UI elements in drawing order, with their depth and whether raycasts reach them.</summary>

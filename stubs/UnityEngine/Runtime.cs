@@ -62,8 +62,12 @@ namespace UnityEngine {
     public static void LogWarning(object message) { Console.WriteLine("[warning] " + message); }
     public static void LogError(object message) { Console.WriteLine("[error] " + message); }
 
+    static HashSet<string> shown = new HashSet<string>();
+
+    /// <summary>Like the console's collapse: an exception thrown again from the same place is shown once.</summary>
     internal static void LogException(Exception e) {
-      Console.WriteLine("[exception] " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
+      string line = "[exception] " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim();
+      if (shown.Add(line)) Console.WriteLine(line);
     }
   }
 
@@ -96,7 +100,7 @@ namespace UnityEngine {
   }
 
   public static class Resources {
-    static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+    static Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
     /// <summary>
     /// The stand-in's asset database: the start registers each asset under the path the code
@@ -121,7 +125,7 @@ namespace UnityEngine {
   }
 
   public static class JsonUtility {
-    static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+    static JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
 
     public static string ToJson(object obj) { return obj is null ? string.Empty : JsonSerializer.Serialize(obj, obj.GetType(), options); }
     public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }

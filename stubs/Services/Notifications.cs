@@ -1,0 +1,74 @@
+// Stand-in for the Simple Android Notifications plugin: the phone keeps each scheduled notification
+// in a readable JSON file beside the preferences (in memory without one), and a launch setting that
+// names a kept notification opens the program as if it was tapped.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+using Assets.SimpleAndroidNotifications.Data;
+using Assets.SimpleAndroidNotifications.Enums;
+using UnityEngine;
+
+namespace Assets.SimpleAndroidNotifications.Enums {
+  public enum NotificationIcon { Bell, Copter }
+}
+
+namespace Assets.SimpleAndroidNotifications {
+  public static class NotificationManager {
+    class Scheduled {
+      public int id { get; set; }
+      public double delay { get; set; }
+      public string title { get; set; }
+      public string message { get; set; }
+      public string data { get; set; }
+    }
+
+    static readonly JsonSerializerOptions readable = new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+    static List<Scheduled> kept;
+    static NotificationCallback tapped;
+
+    /// <summary>
+    /// The phone's notifications, read on the first call of a launch. The one the launch setting
+    /// names is taken as tapped then, before the game's first CancelAll empties the store.
+    /// </summary>
+    static List<Scheduled> Load() {
+      if (kept != null) return kept;
+      string file = StoreFile();
+      kept = file != null && File.Exists(file) ? JsonSerializer.Deserialize<List<Scheduled>>(File.ReadAllText(file)) : new List<Scheduled>();
+      Scheduled opened = kept.Find(n => n.id.ToString() == ConsolePlayer.settings.notification);
+      if (opened != null) tapped = new NotificationCallback { Id = opened.id, Data = opened.data };
+      return kept;
+    }
+
+    static string StoreFile() {
+      return ConsolePlayer.settings.prefsFile == null ? null : ConsolePlayer.settings.prefsFile + ".notifications";
+    }
+
+    static void Save() {
+      if (StoreFile() != null) File.WriteAllText(StoreFile(), JsonSerializer.Serialize(kept, readable));
+    }
+
+    public static int SendWithAppIcon(TimeSpan delay, string title, string message, string data, Color color, NotificationIcon icon, bool sound) {
+      int id = 1;
+      foreach (Scheduled n in Load()) id = Math.Max(id, n.id + 1);
+      kept.Add(new Scheduled { id = id, delay = delay.TotalSeconds, title = title, message = message, data = data });
+      Save();
+      Console.WriteLine("[notifications] scheduled #" + id + " in " + (long)delay.TotalSeconds + "s \"" + title + "\": " + message + " data " + data);
+      return id;
+    }
+
+    public static NotificationCallback GetNotificationCallback() {
+      Load();
+      Console.WriteLine(tapped != null ? "[notifications] opened from #" + tapped.Id + " data " + tapped.Data : "[notifications] not opened from a notification");
+      return tapped;
+    }
+
+    public static void CancelAll() {
+      Console.WriteLine("[notifications] cancel all: " + Load().Count + " removed");
+      kept.Clear();
+      Save();
+    }
+  }
+}
