@@ -155,7 +155,7 @@ public static partial class SceneBuilder
         GameObject goo = New("Goo", slime.transform, typeof(ParticleSystem), typeof(ParticleSystemRenderer));
         goo.GetComponent<ParticleSystemRenderer>().sharedMaterial = Material("Slime");
         goo.AddComponent<SlimeHelper>();
-        Trail("Slime", "3f2e1d0c9b8a47f6a5e4d3c2b1a09f8e", 30, slime);
+        Trail("Slime", "3f2e1d0c9b8a47f6a5e4d3c2b1a09f8e", 15, slime);
         GameObject torch = New("Torch", null);
         torch.AddComponent<TrailBehaviour>();
         New("Flame", torch.transform, typeof(ParticleSystem));

@@ -186,10 +186,11 @@ namespace UnityEngine {
       foreach (MonoBehaviour b in Running()) if (Alive(b)) Messages.Send(b, message, args);
     }
 
-    /// <summary>An element is named by its path, the end of its path, or the text it shows.</summary>
+    /// <summary>An element is named by its path or the end of it, "(Clone)" or not, or by the text it shows.</summary>
     static bool Named(GameObject go, string name) {
       string path = go.name;
       for (Transform t = go.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+      path = path.Replace("(Clone)", "");
       return path == name || path.EndsWith("/" + name) || (go.GetComponent<TMPro.TextMeshProUGUI>()?.text ?? go.GetComponent<Text>()?.text) == name;
     }
 
@@ -246,7 +247,7 @@ namespace UnityEngine {
         char mark = col.tag == "Obstacle" ? '#' : col.tag == "Ring" ? 'o' : '@';
         for (int row = 0; row < rows; row++)
           for (int column = 0; column < columns; column++)
-            if (Math.Abs(left + column + 0.5f - mid.x) < half.x + 0.5f && Math.Abs(top - row * 0.5f - mid.y) < half.y + 0.25f) {
+            if (Math.Abs(left + column - mid.x) < half.x + 0.5f && Math.Abs(top - row * 0.5f - mid.y) < half.y + 0.25f) {
               grid[row, column] = mark;
               any = true;
             }

@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// A test's player: launches the start's scene on the stand-in with fresh preferences (or the
+/// same ones, for a relaunch), drives it as a player does and reads what the screen and the
+/// stand-ins print.
+/// </summary>
+public sealed class Play : IDisposable
+{
+    static readonly TextWriter console = Console.Out;
+    readonly StringWriter output = new StringWriter();
+    public readonly string prefs;
+    public readonly ConsolePlayer player;
+
+    public Play(string prefs = null, bool editor = false, bool online = true, string notification = null, bool showroom = false)
+    {
+        this.prefs = prefs ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
+        Console.SetOut(output);
+        LaunchSettings settings = new LaunchSettings { prefsFile = this.prefs, editor = editor, online = online, notification = notification };
+        player = ConsolePlayer.Launch(settings, typeof(GameManager).Assembly, () => SceneBuilder.Build(showroom));
+        player.Frame();
+    }
+
+    /// <summary>Quits and starts the game again with the same preferences and stores.</summary>
+    public Play Relaunch(string notification = null, bool editor = false)
+    {
+        player.Quit();
+        return new Play(prefs, editor, true, notification);
+    }
+
+    public string Output { get { return output.ToString(); } }
+    public string Screen { get { return player.Show(); } }
+    public static GameManager Game { get { return GameManager.instance; } }
+
+    public void Wait(float seconds) { player.Wait(seconds); }
+
+    public void Press(string name) { Assert.True(player.Press(name), name + " is not on the screen"); }
+
+    /// <summary>The screen line of a UI element: its name, its text and whether it can be pressed.</summary>
+    public string Line(string name)
+    {
+        return Screen.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l == name || l.StartsWith(name + " "));
+    }
+
+    /// <summary>Taps to play and, on a first run, gets past the tutorial.</summary>
+    public void StartRun()
+    {
+        Press("Play");
+        if (Line("Got It") != null)
+            Press("Got It");
+    }
+
+    /// <summary>
+    /// Flies for the given seconds the way a player steers: holds the finger down while the copter
+    /// is below where it should go (the middle of the next ring plus offset, else the middle of the
+    /// corridor ahead) and lifts it while above.
+    /// </summary>
+    public void Fly(float seconds, float ringOffset = 0)
+    {
+        for (int frame = 0; frame < seconds * 30 && Game.playing; frame++)
+        {
+            PlayerController copter = Game.playerController;
+            player.Hold(copter.transform.position.y + copter.yVel * 6 < Target(copter.transform.position.x, ringOffset));
+            player.Frame();
+        }
+        player.Hold(false);
+    }
+
+    /// <summary>Flies until the copter has passed the next ring.</summary>
+    public RingController FlyThroughRing(float offset = 0)
+    {
+        RingController ring;
+        while ((ring = NextRing(Game.playerController.transform.position.x)) == null)
+            Fly(1f / 30);
+        while (Game.playing && Game.playerController.transform.position.x < ring.transform.position.x + 2)
+            Fly(1f / 30, offset);
+        return ring;
+    }
+
+    public static RingController NextRing(float x)
+    {
+        return Scene.AllLive().Where(go => go.activeInHierarchy).Select(go => go.GetComponent<RingController>())
+            .Where(r => r != null && r.transform.position.x > x - .3f).OrderBy(r => r.transform.position.x).FirstOrDefault();
+    }
+
+    float Target(float x, float ringOffset)
+    {
+        RingController ring = NextRing(x);
+        if (ring != null && ring.transform.position.x < x + 8)
+            return ring.transform.position.y + ringOffset;
+        Transform stage = Game.stageManager.stageGameObject.transform;
+        for (int i = 0; i < stage.childCount; i++)
+        {
+            Transform piece = stage.GetChild(i);
+            if (piece.position.x >= x + 2)
+                return (piece.Find("Top").position.y + piece.Find("Bottom").position.y) / 2;
+        }
+        return 0;
+    }
+
+    /// <summary>Lets the copter fall into the wall and waits for the game-over screen.</summary>
+    public void Crash()
+    {
+        player.Hold(false);
+        for (int frame = 0; frame < 300 && Line("Game Over(Clone)") == null; frame++)
+            player.Frame();
+        Assert.NotNull(Line("Game Over(Clone)"));
+    }
+
+    public void Dispose()
+    {
+        Console.SetOut(console);
+        foreach (string file in new[] { prefs, prefs + ".notifications", prefs + ".purchases" })
+            File.Delete(file);
+    }
+}
