@@ -18,12 +18,13 @@ public sealed class Play : IDisposable
     public readonly string prefs;
     public readonly ConsolePlayer player;
 
-    public Play(string prefs = null, bool editor = false, bool online = true, string notification = null, bool showroom = false)
+    /// <summary>Launches the game's scene, the showroom's, or with scene false an empty one, for library calls.</summary>
+    public Play(string prefs = null, bool editor = false, bool online = true, string notification = null, bool showroom = false, bool scene = true)
     {
         this.prefs = prefs ?? Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs");
         Console.SetOut(output);
         LaunchSettings settings = new LaunchSettings { prefsFile = this.prefs, editor = editor, online = online, notification = notification };
-        player = ConsolePlayer.Launch(settings, typeof(GameManager).Assembly, () => SceneBuilder.Build(showroom));
+        player = ConsolePlayer.Launch(settings, typeof(GameManager).Assembly, () => { if (scene) SceneBuilder.Build(showroom); });
         player.Frame();
     }
 
@@ -35,6 +36,7 @@ public sealed class Play : IDisposable
     }
 
     public string Output { get { return output.ToString(); } }
+    public int Count(string text) { return Output.Split('\n').Count(l => l.Contains(text)); }
     public string Screen { get { return player.Show(); } }
     public static GameManager Game { get { return GameManager.instance; } }
 
@@ -66,19 +68,23 @@ public sealed class Play : IDisposable
         for (int frame = 0; frame < seconds * 30 && Game.playing; frame++)
         {
             PlayerController copter = Game.playerController;
-            player.Hold(copter.transform.position.y + copter.yVel * 6 < Target(copter.transform.position.x, ringOffset));
+            // Where the copter would stop: rising it coasts against gravity, falling it brakes by holding.
+            float v = copter.yVel, stop = copter.transform.position.y + (v > 0 ? v * v / .02f : -v * v / .03f);
+            player.Hold(stop < Target(copter.transform.position.x, ringOffset));
             player.Frame();
         }
         player.Hold(false);
     }
 
-    /// <summary>Flies until the copter has passed the next ring.</summary>
-    public RingController FlyThroughRing(float offset = 0)
+    /// <summary>Flies until the copter has passed the next ring: offset from its middle, or around it with miss.</summary>
+    public RingController FlyThroughRing(float offset = 0, bool miss = false)
     {
         RingController ring;
         while ((ring = NextRing(Game.playerController.transform.position.x)) == null)
             Fly(1f / 30);
-        while (Game.playing && Game.playerController.transform.position.x < ring.transform.position.x + 2)
+        if (miss)
+            offset = ring.transform.position.y > Middle(ring.transform.position.x - 2) ? -2.3f : 2.3f;
+        while (Game.playing && Game.playerController.transform.position.x < ring.transform.position.x + 2.5f)
             Fly(1f / 30, offset);
         return ring;
     }
@@ -94,6 +100,12 @@ public sealed class Play : IDisposable
         RingController ring = NextRing(x);
         if (ring != null && ring.transform.position.x < x + 8)
             return ring.transform.position.y + ringOffset;
+        return Middle(x);
+    }
+
+    /// <summary>The middle of the corridor two units ahead of x.</summary>
+    static float Middle(float x)
+    {
         Transform stage = Game.stageManager.stageGameObject.transform;
         for (int i = 0; i < stage.childCount; i++)
         {

@@ -62,7 +62,7 @@ public static partial class SceneBuilder
 
         StageManager stage = New("StageManager", null).AddComponent<StageManager>();
         stage.stageGameObject = New("Stage", null);
-        stage.generationDistance = 15;
+        stage.generationDistance = 13;
         stage.steepness = Curve(0, .1f, 2, .4f);
         stage.gapMax = Curve(0, 2.5f, 2, 1.1f);
         stage.gapMin = Curve(0, 2f, 2, .9f);
