@@ -80,7 +80,7 @@ public class GameTests
 
             play.FlyThroughRing();
             Assert.Equal(1, Play.Game.streak);
-            RingController missed = play.FlyThroughRing(miss: true);
+            RingController missed = play.FlyThroughRing(2.3f);
             Assert.True(missed.collided);
             Assert.Equal(0, Play.Game.streak);
         }
@@ -122,8 +122,8 @@ public class GameTests
             Assert.Equal(0, Time.timeScale);
             Assert.Equal(Play.Game.playerDeathPos.x, Play.Game.playerController.transform.position.x);
             play.Press("Tap To Continue");
-            play.Fly(0.5f);
-            Assert.InRange(Play.Game.score, score, score + 1);
+            play.Wait(0.2f);
+            Assert.Equal(score, Play.Game.score);
 
             play.Crash();
             Assert.Null(play.Line("Revive Button"));

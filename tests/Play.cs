@@ -76,14 +76,14 @@ public sealed class Play : IDisposable
         player.Hold(false);
     }
 
-    /// <summary>Flies until the copter has passed the next ring: offset from its middle, or around it with miss.</summary>
-    public RingController FlyThroughRing(float offset = 0, bool miss = false)
+    /// <summary>Flies until the copter has passed the next ring, through its middle or offset towards the corridor's.</summary>
+    public RingController FlyThroughRing(float offset = 0)
     {
         RingController ring;
         while ((ring = NextRing(Game.playerController.transform.position.x)) == null)
             Fly(1f / 30);
-        if (miss)
-            offset = ring.transform.position.y > Middle(ring.transform.position.x - 2) ? -2.3f : 2.3f;
+        if (ring.transform.position.y > Middle(ring.transform.position.x - 2))
+            offset = -offset;
         while (Game.playing && Game.playerController.transform.position.x < ring.transform.position.x + 2.5f)
             Fly(1f / 30, offset);
         return ring;
