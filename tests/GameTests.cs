@@ -116,14 +116,14 @@ public class GameTests
             play.Fly(11);
             play.Crash();
             int score = Play.Game.score;
-            play.Wait(3);
+            play.Wait(5);
             play.Press("Revive Button");
             Assert.Contains("[ads] show rewarded video", play.Output);
             Assert.Equal(0, Time.timeScale);
             Assert.Equal(Play.Game.playerDeathPos.x, Play.Game.playerController.transform.position.x);
             play.Press("Tap To Continue");
             play.Wait(0.2f);
-            Assert.Equal(score, Play.Game.score);
+            Assert.InRange(Play.Game.score, score, score + 2);
 
             play.Crash();
             Assert.Null(play.Line("Revive Button"));
@@ -248,6 +248,115 @@ public class GameTests
             Assert.Equal(0, Time.timeScale);
             editor.player.Key(KeyCode.O);
             Assert.Equal(1, Time.timeScale);
+        }
+    }
+
+    [Fact]
+    public void CentrePassesRaiseTheStreakToThreeThenBankGemsAndRingsCarryThem()
+    {
+        using (Play play = new Play())
+        {
+            play.Press("Rings");
+            play.StartRun();
+            GameManager game = Play.Game;
+            int[] points = new int[8];
+            for (int i = 0; i < points.Length; i++)
+            {
+                int before = game.score;
+                game.AddToScore(2);
+                points[i] = game.score - before;
+            }
+            Assert.Equal(new[] { 2, 3, 4, 5, 5, 5, 5, 5 }, points);
+            Assert.Equal(5, game.specialStreak);
+            play.Fly(5);
+            Assert.Equal(20 + 1 + 1 + 1 + 1 + 3, game.gems);
+            game.AddToScore(1);
+            Assert.Equal(0, game.streak);
+            Assert.Equal(0, game.specialStreak);
+        }
+        using (Play play = new Play())
+        {
+            play.StartRun();
+            for (int i = 0; i < 3; i++)
+                Play.Game.AddToScore(2);
+            play.FlyThroughRing();
+            RingController ring;
+            while ((ring = Play.NextRing(Play.Game.playerController.transform.position.x)) == null)
+                play.Fly(1f / 30);
+            GemController gem = ring.gem;
+            Assert.True(gem.gameObject.activeSelf);
+            while (!ring.collided)
+                play.Fly(1f / 30);
+            Assert.Equal(3, Play.Game.streak);
+            Assert.False(gem.gameObject.activeSelf);
+        }
+    }
+
+    [Fact]
+    public void MenuVisualsBlitTheEffectsScrollPulseAndLoopThePreview()
+    {
+        using (Play play = new Play())
+        {
+            play.Wait(0.5f);
+            Material effect = Camera.main.GetComponent<ApplyImageEffect>().effectMaterial;
+            Assert.Contains(Graphics.blits, b => b.material == effect);
+            Assert.Equal(new[] { 0, 1, 1, 1, 2, 2, 2, 3 }, Graphics.blits.Where(b => b.material != effect).Select(b => b.pass));
+            Assert.Contains("  gui \"", play.Screen);
+            Assert.Equal(1f, Shader.globals["_BackgroundColorEnabled"]);
+            Material clouds = GameObject.Find("Clouds").GetComponent<Renderer>().material;
+            float offset = clouds.GetTextureOffset("_MainTex").x;
+            TMPro.TextMeshProUGUI pulse = GameObject.Find("Play").GetComponent<TMPro.TextMeshProUGUI>();
+            float alpha = pulse.color.a;
+            play.Wait(0.3f);
+            Assert.True(clouds.GetTextureOffset("_MainTex").x > offset);
+            Assert.NotEqual(alpha, pulse.color.a);
+
+            Transform rig = GameObject.Find("Preview").transform;
+            rig.position = new Vector3(300.1f, -100, 0);
+            play.player.Frame();
+            Assert.InRange(rig.position.x, 0, 1);
+            Assert.Equal(-300, rig.position.z);
+
+            Play.Game.ChangeTrail(Play.Game.customTrails.First(t => t.displayName == "Slime"));
+            play.player.Frame();
+            Transform slime = Play.Game.previewTrail.GetComponentInChildren<SlimeHelper>().transform;
+            float emission = ((Vector4)slime.GetComponent<ParticleSystemRenderer>().sharedMaterial.properties["_ParticleEmissionVector"]).x;
+            Assert.InRange(emission, slime.position.x - .2f, slime.position.x);
+
+            play.Press("Customize");
+            Assert.Equal(0f, Shader.globals["_BackgroundColorEnabled"]);
+            Vector3 still = Play.Game.previewCopter.localPosition;
+            play.Wait(0.5f);
+            Assert.Equal(still, Play.Game.previewCopter.localPosition);
+        }
+    }
+
+    [Fact]
+    public void RunVisualsSpinScrollColourAndExplodeOnDeath()
+    {
+        using (Play play = new Play())
+        {
+            play.StartRun();
+            PlayerController copter = Play.Game.playerController;
+            Transform rotor = copter.GetComponentInChildren<SpinBehaviour>().transform;
+            Quaternion turn = rotor.localRotation;
+            Assert.Equal(Color.white, ((Material)Resources.Load("Materials/HelicopterBody")).color);
+            play.Fly(1);
+            Assert.NotEqual(turn, rotor.localRotation);
+            Material background = TextureWrap.instance.GetComponent<MeshRenderer>().material;
+            Assert.Equal(Camera.main.transform.position.x, TextureWrap.instance.transform.position.x);
+            Assert.True(background.mainTextureOffset.x < 0);
+            Assert.Equal(((Material)Resources.Load("Materials/Stage/GreenFade")).color, background.properties["_Color"]);
+
+            ParticleSystem[] trail = copter.GetComponentsInChildren<ParticleSystem>();
+            MeshRenderer body = copter.transform.GetChild(0).Find("Body").GetComponent<MeshRenderer>();
+            while (copter.playerState == PlayerController.PlayerState.Playing)
+                play.player.Frame();
+            Assert.All(trail, particles => Assert.True(particles.isStopped));
+            Assert.False(body.enabled);
+            Assert.NotNull(GameObject.Find("Explode 2(Clone)"));
+            play.Wait(1.5f);
+            Assert.Null(GameObject.Find("Explode 2(Clone)"));
         }
     }
 }

@@ -47,7 +47,7 @@ public sealed class Play : IDisposable
     /// <summary>The screen line of a UI element: its name, its text and whether it can be pressed.</summary>
     public string Line(string name)
     {
-        return Screen.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l == name || l.StartsWith(name + " "));
+        return Screen.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l == name || new[] { " \"", " [", " fill", " value" }.Any(s => l.StartsWith(name + s)));
     }
 
     /// <summary>Taps to play and, on a first run, gets past the tutorial.</summary>
@@ -79,9 +79,11 @@ public sealed class Play : IDisposable
     /// <summary>Flies until the copter has passed the next ring, through its middle or offset towards the corridor's.</summary>
     public RingController FlyThroughRing(float offset = 0)
     {
-        RingController ring;
-        while ((ring = NextRing(Game.playerController.transform.position.x)) == null)
+        RingController ring = null;
+        while (Game.playing && (ring = NextRing(Game.playerController.transform.position.x)) == null)
             Fly(1f / 30);
+        if (!Game.playing)
+            return null;
         if (ring.transform.position.y > Middle(ring.transform.position.x - 2))
             offset = -offset;
         while (Game.playing && Game.playerController.transform.position.x < ring.transform.position.x + 2.5f)
@@ -95,12 +97,22 @@ public sealed class Play : IDisposable
             .Where(r => r != null && r.transform.position.x > x - .3f).OrderBy(r => r.transform.position.x).FirstOrDefault();
     }
 
+    /// <summary>The next ring's middle plus offset, else the corridor's, kept clear of the walls next to the copter.</summary>
     float Target(float x, float ringOffset)
     {
         RingController ring = NextRing(x);
-        if (ring != null && ring.transform.position.x < x + 8)
-            return ring.transform.position.y + ringOffset;
-        return Middle(x);
+        float target = ring != null && ring.transform.position.x < x + 8 ? ring.transform.position.y + ringOffset : Middle(x);
+        float top = float.MaxValue, bottom = float.MinValue;
+        Transform stage = Game.stageManager.stageGameObject.transform;
+        for (int i = 0; i < stage.childCount; i++)
+        {
+            Transform piece = stage.GetChild(i);
+            if (piece.position.x < x - 1 || piece.position.x > x + 2)
+                continue;
+            top = Math.Min(top, piece.Find("Top").position.y - 15);
+            bottom = Math.Max(bottom, piece.Find("Bottom").position.y + 15);
+        }
+        return Mathf.Clamp(target, bottom + .8f, top - .8f);
     }
 
     /// <summary>The middle of the corridor two units ahead of x.</summary>
