@@ -111,7 +111,7 @@ namespace UnityEngine {
       for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType) {
         bool engineType = t.Assembly == typeof(Scene).Assembly;
         foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-          if (f.IsNotSerialized || f.IsInitOnly) continue;
+          if ((f.Attributes & (FieldAttributes.NotSerialized | FieldAttributes.InitOnly)) != 0) continue;
           if (!engineType && !(f.IsPublic && Serializable(f.FieldType))) continue;
           f.SetValue(to, Remap(f.GetValue(from), map));
         }
@@ -124,7 +124,7 @@ namespace UnityEngine {
       if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]);
       if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t == typeof(DateTime)) return false;
       return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
-        || t.Namespace == "UnityEngine" || t.IsSerializable;
+        || t.Namespace == "UnityEngine" || (t.Attributes & TypeAttributes.Serializable) != 0;
     }
 
     internal static object Remap(object value, Dictionary<Object, Object> map) {
