@@ -11,7 +11,6 @@ namespace UnityEngine {
     public static Vector2 up { get { return new Vector2(0, 1); } }
     public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
     public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-    public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y); }
   }
 
   public struct Vector3 {
@@ -31,7 +30,6 @@ namespace UnityEngine {
     public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
     public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
     public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-    public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z); }
   }
 
   public struct Vector4 {
@@ -99,7 +97,6 @@ namespace UnityEngine {
     internal static Color Lerp(Color a, Color b, float t) {
       return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
     }
-    public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
   }
 
   public struct Rect {

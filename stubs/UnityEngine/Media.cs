@@ -5,7 +5,7 @@ using System;
 
 namespace UnityEngine {
   public class AudioClip : Object {
-    public float length { get; set; } = 1;
+    public float length { get; } = 1;
   }
 
   public class AudioSource : Behaviour {
@@ -32,7 +32,7 @@ namespace UnityEngine {
 
   public class ParticleSystem : Component {
     public bool loop = true;
-    public float duration = 1;
+    internal float duration = 1;
     bool playing = true, paused;
     float startedAt;
     internal Color startColor;

@@ -15,8 +15,6 @@ namespace UnityEngine {
     public virtual string name { get { return objectName; } set { objectName = value; } }
     public HideFlags hideFlags { get; set; }
 
-    public override string ToString() { return name; }
-
     public static bool operator ==(Object a, Object b) {
       if (a is null && b is null) return true;
       if (b is null) return a.destroyed;
@@ -57,8 +55,6 @@ namespace UnityEngine {
     internal bool isAsset;
     public string tag = "Untagged";
 
-    public GameObject() : this("New Game Object") { }
-
     public GameObject(string name, params Type[] components) {
       this.name = name;
       Attach(Array.IndexOf(components, typeof(RectTransform)) >= 0 ? new RectTransform() : new Transform());
@@ -97,7 +93,7 @@ namespace UnityEngine {
 
     public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
-    public Component AddComponent(Type type) {
+    internal Component AddComponent(Type type) {
       Component c = Attach((Component)Activator.CreateInstance(type, true));
       if (live && activeInHierarchy && c is MonoBehaviour b) b.DoAwake();
       return c;
