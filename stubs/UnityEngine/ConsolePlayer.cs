@@ -95,17 +95,20 @@ namespace UnityEngine {
 
     /// <summary>Moves the free bodies, then reports each pair of colliders that starts to overlap.</summary>
     static void Physics() {
-      List<Collider> colliders = Scene.AllLive().Where(go => go.activeInHierarchy)
-        .SelectMany(go => go.components.OfType<Collider>()).Where(c => c.enabled && !c.destroyed).ToList();
-      foreach (Rigidbody body in Scene.AllLive().Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<Rigidbody>()))
+      List<GameObject> active = Scene.AllLive().Where(go => go.activeInHierarchy).ToList();
+      foreach (Rigidbody body in active.SelectMany(go => go.components.OfType<Rigidbody>()))
         if (!body.isKinematic) {
           if (body.useGravity) body.velocity += new Vector3(0, -9.81f, 0) * Time.deltaTime;
           body.transform.position += body.velocity * Time.deltaTime;
         }
+      // Each collider with the body it moves with, looked up once a frame rather than for every pair.
+      var colliders = active.SelectMany(go => go.components.OfType<Collider>()).Where(c => c.enabled && !c.destroyed)
+        .Select(c => (collider: c, body: c.attachedRigidbody)).ToList();
       var now = new HashSet<(Collider, Collider)>();
-      foreach (Collider a in colliders.Where(c => c.attachedRigidbody != null))
-        foreach (Collider b in colliders)
-          if (a != b && a.attachedRigidbody != b.attachedRigidbody && !now.Contains((b, a)) && a.Overlaps(b)) now.Add((a, b));
+      foreach (var a in colliders.Where(c => c.body != null))
+        foreach (var b in colliders)
+          if (a.collider != b.collider && a.body != b.body && !now.Contains((b.collider, a.collider)) && a.collider.Overlaps(b.collider))
+            now.Add((a.collider, b.collider));
       foreach (var pair in now.Where(p => !touching.Contains(p)).ToList()) {
         Enter(pair.Item1, pair.Item2);
         Enter(pair.Item2, pair.Item1);
