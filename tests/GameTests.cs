@@ -199,6 +199,7 @@ public class GameTests
                 int score = Play.Game.score;
                 play.Press("Game Over");
                 Assert.NotNull(play.Line("Play"));
+                Assert.Equal(0.0024f, play.PreviewStep(), 4);
                 Assert.Contains("[games] submit score " + score + " to leaderboard_highscores", play.Output);
                 Assert.Contains("[analytics] game_played score=" + score + " ", play.Output);
                 Assert.Contains("[ads] show interstitial", play.Output);

@@ -67,6 +67,7 @@ public class MenuTests
                 Assert.Equal("Fraction \"1 / 3\"", play.Line("Fraction"));
                 play.Press("Back");
                 Assert.NotNull(play.Line("Play"));
+                Assert.Equal(0.0024f, play.PreviewStep(), 4);
             }
         }
     }
@@ -295,18 +296,22 @@ public class MenuTests
         {
             play.Wait(0.1f);
             Assert.Equal("BODY [disabled]", play.Line("BODY"));
+            Assert.Equal("Time Scale Value \"1.000\"", play.Line("Time Scale Value"));
+            Assert.Equal("Field Of View Value \"60.0\"", play.Line("Field Of View Value"));
             Camera preview = GameObject.FindGameObjectWithTag("PreviewCamera").GetComponent<Camera>();
             Transform pad = GameObject.FindGameObjectWithTag("PreviewPad").transform;
             float z = pad.position.z;
             play.Press("TRAIL");
             Assert.Equal(30, preview.fieldOfView);
-            play.Wait(0.5f);
+            play.Wait(1);
             Assert.True(pad.position.z > z);
+            Vector3 away = preview.transform.position - Play.Game.previewCopter.position;
+            Assert.InRange(Math.Sqrt(away.x * away.x + away.y * away.y + away.z * away.z), 5, 7);
             play.Press("Slime");
             Assert.Equal(Slime, PlayerPrefs.GetString("CustomTrail"));
-            Assert.True(play.player.Slide("Time Scale", 0.5f));
-            Assert.Equal("Time Scale Value \"0.500\"", play.Line("Time Scale Value"));
-            Assert.Equal(0.5f, Time.timeScale);
+            Assert.True(play.player.Slide("Time Scale", 0));
+            Assert.Equal("Time Scale Value \"0.000\"", play.Line("Time Scale Value"));
+            Assert.Equal(0f, Time.timeScale);
             Assert.True(play.player.Slide("Field Of View", 45));
             Assert.Equal("Field Of View Value \"45.0\"", play.Line("Field Of View Value"));
             Assert.Equal(45, preview.fieldOfView);

@@ -50,6 +50,14 @@ public sealed class Play : IDisposable
         return Screen.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l == name || new[] { " \"", " [", " fill", " value" }.Any(s => l.StartsWith(name + s)));
     }
 
+    /// <summary>How far the menu's preview copter moves in a frame: one wiggle moves it 0.0024.</summary>
+    public float PreviewStep()
+    {
+        float y = Game.previewCopter.localPosition.y;
+        player.Frame();
+        return Math.Abs(Game.previewCopter.localPosition.y - y);
+    }
+
     /// <summary>Taps to play and, on a first run, gets past the tutorial.</summary>
     public void StartRun()
     {

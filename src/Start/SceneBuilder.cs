@@ -93,7 +93,7 @@ public static partial class SceneBuilder
         New("Quad", rig.transform, typeof(MeshRenderer));
         New("Floor", rig.transform, typeof(MeshRenderer));
         New("Platform", rig.transform);
-        New("Carousel", rig.transform).AddComponent<PreviewCarousel>();
+        previewCamera.AddComponent<PreviewCarousel>();
 
         if (showroom)
             BuildShowroom(canvas.transform, rig.transform);

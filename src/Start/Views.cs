@@ -175,11 +175,20 @@ public static partial class SceneBuilder
         UI("Price", item, typeof(Text));
         UI("Gem", item, typeof(Image));
         room.helicopterPlatform = rig.Find("Platform");
-        room.preview = rig.Find("PreviewPad");
+        room.preview = rig;
         room.displayScale = UI("Time Scale Value", root.transform, typeof(Text)).GetComponent<Text>();
         room.displayFoV = UI("Field Of View Value", root.transform, typeof(Text)).GetComponent<Text>();
-        UI("Time Scale", root.transform, typeof(Slider)).GetComponent<Slider>().onValueChanged.AddPersistentListener(room, "ChangeTimeScale");
-        UI("Field Of View", root.transform, typeof(Slider)).GetComponent<Slider>().onValueChanged.AddPersistentListener(room, "ChangePoV");
+        Slider(root.transform, "Time Scale", 1, room.displayScale, "1.000").onValueChanged.AddPersistentListener(room, "ChangeTimeScale");
+        Slider(root.transform, "Field Of View", 60, room.displayFoV, "60.0").onValueChanged.AddPersistentListener(room, "ChangePoV");
+    }
+
+    /// <summary>A slider at the value its inspector holds, with its readout showing it.</summary>
+    static Slider Slider(Transform parent, string name, float value, Text readout, string shown)
+    {
+        Slider slider = UI(name, parent, typeof(Slider)).GetComponent<Slider>();
+        slider.value = value;
+        readout.text = shown;
+        return slider;
     }
 
     static GameObject Screen(string name, string button)
