@@ -192,16 +192,16 @@ public class NotificationHelper : MonoBehaviour {
     private string BeatRecordsMessage(string[] list, out string callback) {
         int i = UnityEngine.Random.Range(0, list.Length);
 
-        callback = (list[0].Contains("^") ? "score_" : "no_score_") + i;
+        callback = (list == highscore ? "score_" : "no_score_") + i;
         // Integer division rounds each target down to a multiple of five: a high score of 37 gives
         // (47/5)*5 = 45, and a last score of 23 gives 40.
         return list[i].Replace("[HIGHSCORE]", GameManager.instance.highscore.ToString()).Replace("[HIGHSCORE+]", (((GameManager.instance.highscore + 10) / 5) * 5).ToString()).Replace("[LAST_SCORE]", PlayerPrefs.GetInt("LastMScore", 0).ToString()).Replace("[LAST_SCORE+]", (((PlayerPrefs.GetInt("LastMScore", 0) + 20) / 5) * 5).ToString()).Replace("[GEMS]", PlayerPrefs.GetInt("LastMGem", 0).ToString()).Replace("[GEMS+]", (((PlayerPrefs.GetInt("LastMGem", 0) + 10) / 5) * 5).ToString());
     }
 
     public void SetRewardAlerts() {
-        // Starts a new weekly reward when the old date has passed or the reward was claimed,
-        // passing the whole days since that date.
-        if(rewardAlert.Date < DateTime.Now.Date || GameManager.instance.rewarded) {
+        // Starts a new weekly reward when the old date has passed or the reward was claimed on
+        // its day (once: the new date is a week ahead), passing the whole days since that date.
+        if(rewardAlert.Date < DateTime.Now.Date || (GameManager.instance.rewarded && rewardAlert.Date == DateTime.Now.Date)) {
             GameManager.instance.NewWeekly((DateTime.Now.Date - rewardAlert.Date).Days);
             rewardAlert = DateTime.Now.Date.AddDays(7).AddHours(18);
             PlayerPrefs.SetString("rewardAlert", rewardAlert.ToBinary().ToString());

@@ -201,7 +201,7 @@ public class MenuTests
         using (Play first = new Play())
         {
             PlayerPrefs.SetString("rewardAlert", DateTime.Now.Date.AddHours(18).ToBinary().ToString());
-            PlayerPrefs.SetString("WeeklyReward", "0 1 1 1");
+            PlayerPrefs.SetString("WeeklyReward", "0 1 0 1");
             using (Play play = first.Relaunch())
             {
                 Assert.Equal("Reward [button]", play.Line("Reward"));
@@ -209,6 +209,12 @@ public class MenuTests
                 Assert.Equal(50, Play.Game.gems);
                 play.Press("Reward");
                 Assert.Equal(50, Play.Game.gems);
+                play.player.Background();
+                Assert.StartsWith("1 0 1 ", PlayerPrefs.GetString("WeeklyReward"));
+                string week = PlayerPrefs.GetString("WeeklyReward");
+                play.player.Resume();
+                play.player.Background();
+                Assert.Equal(week, PlayerPrefs.GetString("WeeklyReward"));
             }
         }
     }
@@ -248,13 +254,17 @@ public class MenuTests
             Assert.Equal(13, first.Count("[notifications] scheduled"));
             Assert.Equal(1, first.Count("\"type\":\"not_played\""));
             Assert.Equal(4, first.Count("\"type\":\"weekly_reward\""));
+            Assert.Equal(8, first.Count("\"type\":\"no_score\""));
             first.player.Resume();
             Assert.Contains("[notifications] cancel all: 13 removed", first.Output);
             first.player.Background();
             Match weekly = Regex.Matches(first.Output, "scheduled #(\\d+) [^\\n]*weekly_reward_0\",\"reward\":\"(\\d)\"").Last();
             PlayerPrefs.SetString("rewardAlert", DateTime.Now.Date.AddHours(18).ToBinary().ToString());
+            PlayerPrefs.SetInt("Highscore", 37);
             using (Play play = first.Relaunch(notification: weekly.Groups[1].Value))
             {
+                play.player.Background();
+                Assert.Equal(8, play.Count("\"type\":\"score\""));
                 Assert.Contains("[analytics] notification_opened type=\"weekly_reward\" message=\"weekly_reward_0\" reward=\"" + weekly.Groups[2].Value + "\"", play.Output);
                 Assert.Contains("[notifications] cancel all", play.Output);
                 Assert.True(weekly.Groups[2].Value == "0" ? Play.Game.gems == 50 : Play.Game.freeRevive);
