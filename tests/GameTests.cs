@@ -11,7 +11,7 @@ public class GameTests
     [Fact]
     public void LaunchShowsTheMainMenu()
     {
-        using (Play play = new Play())
+        using (Play play = new Play(System.IO.Path.GetTempFileName()))
         {
             Assert.Null(play.Line("No Ads"));
             float y = Play.Game.previewCopter.localPosition.y;
@@ -104,6 +104,8 @@ public class GameTests
             string fill = play.Line("Timer");
             play.Wait(1);
             Assert.NotEqual(fill, play.Line("Timer"));
+            play.Wait(10);
+            Assert.Equal("Timer fill 0.00", play.Line("Timer"));
         }
     }
 

@@ -29,7 +29,10 @@ public class LibraryTests
             int inits = 0;
             bool? progress = null;
             Achievements.Init(() => inits++);
-            Assert.Equal(1, inits);
+            Leaderboards.Init(() => inits += 10);
+            Assert.Equal(0, inits);
+            play.player.Frame();
+            Assert.Equal(11, inits);
             Achievements.Reveal("a");
             Achievements.Unlock("b");
             Achievements.SetProgress("c", 3, 5, result => progress = result);
@@ -77,6 +80,11 @@ public class LibraryTests
                 Assert.Contains("[ads] show " + unit + ":", play.Output);
             }
             Assert.DoesNotContain("[error]", play.Output);
+            results.Clear();
+            Ads.PreloadInterstitial(5, loaded);
+            Ads.PreloadRewardedVideo(5, loaded);
+            play.player.Frame();
+            Assert.Equal(new[] { "preload Failed", "preload Failed" }, results);
         }
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -258,16 +259,25 @@ public class MenuTests
             first.player.Resume();
             Assert.Contains("[notifications] cancel all: 13 removed", first.Output);
             first.player.Background();
-            Match weekly = Regex.Matches(first.Output, "scheduled #(\\d+) [^\\n]*weekly_reward_0\",\"reward\":\"(\\d)\"").Last();
+            const string reward = "scheduled #(\\d+) [^\\n]*weekly_reward_0\",\"reward\":\"(\\d)\"";
             PlayerPrefs.SetString("rewardAlert", DateTime.Now.Date.AddHours(18).ToBinary().ToString());
             PlayerPrefs.SetInt("Highscore", 37);
-            using (Play play = first.Relaunch(notification: weekly.Groups[1].Value))
+            using (Play early = first.Relaunch(notification: Regex.Matches(first.Output, reward).Last().Groups[1].Value))
             {
-                play.player.Background();
-                Assert.Equal(8, play.Count("\"type\":\"score\""));
-                Assert.Contains("[analytics] notification_opened type=\"weekly_reward\" message=\"weekly_reward_0\" reward=\"" + weekly.Groups[2].Value + "\"", play.Output);
-                Assert.Contains("[notifications] cancel all", play.Output);
-                Assert.True(weekly.Groups[2].Value == "0" ? Play.Game.gems == 50 : Play.Game.freeRevive);
+                Assert.Contains("has not been delivered yet", early.Output);
+                Assert.Contains("[notifications] not opened from a notification", early.Output);
+                early.player.Background();
+                Assert.Equal(8, early.Count("\"type\":\"score\""));
+                early.player.Quit();
+                Match weekly = Regex.Matches(early.Output, reward).Last();
+                string store = first.prefs + ".notifications";
+                File.WriteAllText(store, Regex.Replace(File.ReadAllText(store), "\"due\": \"[^\"]*\"", "\"due\": \"2020-01-01T00:00:00\""));
+                using (Play play = new Play(first.prefs, notification: weekly.Groups[1].Value))
+                {
+                    Assert.Contains("[analytics] notification_opened type=\"weekly_reward\" message=\"weekly_reward_0\" reward=\"" + weekly.Groups[2].Value + "\"", play.Output);
+                    Assert.Contains("[notifications] cancel all", play.Output);
+                    Assert.True(weekly.Groups[2].Value == "0" ? Play.Game.gems == 50 : Play.Game.freeRevive);
+                }
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for the CloudOnce game services (leaderboards and achievements): signed in at once, it
+// Stand-in for the CloudOnce game services (leaderboards and achievements): signed in on the next frame, it
 // keeps each board's best score and each achievement's state for the launch and prints its overlays.
 using System;
 using System.Collections.Generic;
@@ -18,8 +18,8 @@ namespace CloudOnce {
     public static GenericLeaderboardsWrapper Leaderboards { get { return leaderboards; } }
 
     public static void Initialize(bool cloudSaveEnabled, bool autoSignIn, bool autoCloudLoad) {
-      Console.WriteLine("[games] initialize (cloud save " + (cloudSaveEnabled ? "on" : "off") + ", auto sign-in " + (autoSignIn ? "on" : "off") + ", cloud load " + (autoCloudLoad ? "on" : "off") + "): signed in");
-      OnInitializeComplete?.Invoke();
+      Console.WriteLine("[games] initialize (cloud save " + (cloudSaveEnabled ? "on" : "off") + ", auto sign-in " + (autoSignIn ? "on" : "off") + ", cloud load " + (autoCloudLoad ? "on" : "off") + "): signs in next frame");
+      UnityEngine.ConsolePlayer.Later(() => OnInitializeComplete?.Invoke());
     }
   }
 

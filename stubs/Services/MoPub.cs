@@ -26,6 +26,8 @@ public class MoPubManager {
 
   internal static void SdkInitalized(string adUnit) { OnSdkInitalizedEvent?.Invoke(adUnit); }
   internal static void InterstitialLoaded(string adUnit) { OnInterstitialLoadedEvent?.Invoke(adUnit); }
+  internal static void InterstitialFailed(string adUnit, string error) { OnInterstitialFailedEvent?.Invoke(adUnit, error); }
+  internal static void RewardedVideoFailed(string adUnit, string error) { OnRewardedVideoFailedEvent?.Invoke(adUnit, error); }
   internal static void InterstitialShown(string adUnit) { OnInterstitialShownEvent?.Invoke(adUnit); }
   internal static void InterstitialDismissed(string adUnit) { OnInterstitialDismissedEvent?.Invoke(adUnit); }
   internal static void RewardedVideoLoaded(string adUnit) { OnRewardedVideoLoadedEvent?.Invoke(adUnit); }
@@ -70,14 +72,15 @@ public class MoPubAndroid : MoPubBase {
     Console.WriteLine("[ads] load rewarded video plugins for " + string.Join(", ", adUnits ?? new string[0]));
   }
 
+  /// <summary>A request fills on the next frame, and fails then when it names no ad unit.</summary>
   public static void RequestInterstitialAd(string adUnit) {
-    Console.WriteLine("[ads] request interstitial " + adUnit + ": loads next frame");
-    ConsolePlayer.Later(() => MoPubManager.InterstitialLoaded(adUnit));
+    Console.WriteLine("[ads] request interstitial " + adUnit + (adUnit == "" ? ": no ad unit, fails next frame" : ": loads next frame"));
+    ConsolePlayer.Later(() => { if (adUnit == "") MoPubManager.InterstitialFailed(adUnit, "no ad unit"); else MoPubManager.InterstitialLoaded(adUnit); });
   }
 
   public static void RequestRewardedVideo(string adUnit) {
-    Console.WriteLine("[ads] request rewarded video " + adUnit + ": loads next frame");
-    ConsolePlayer.Later(() => MoPubManager.RewardedVideoLoaded(adUnit));
+    Console.WriteLine("[ads] request rewarded video " + adUnit + (adUnit == "" ? ": no ad unit, fails next frame" : ": loads next frame"));
+    ConsolePlayer.Later(() => { if (adUnit == "") MoPubManager.RewardedVideoFailed(adUnit, "no ad unit"); else MoPubManager.RewardedVideoLoaded(adUnit); });
   }
 
   public static void ShowInterstitialAd(string adUnit) {

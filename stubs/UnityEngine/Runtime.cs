@@ -79,7 +79,7 @@ namespace UnityEngine {
         if (values != null) return values;
         values = new Dictionary<string, object>();
         string file = ConsolePlayer.settings.prefsFile;
-        if (file != null && File.Exists(file))
+        if (file != null && File.Exists(file) && new FileInfo(file).Length > 0)
           foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)))
             values[pair.Key] = pair.Value.ValueKind == JsonValueKind.Number ? pair.Value.GetInt32() : (object)pair.Value.GetString();
         return values;
