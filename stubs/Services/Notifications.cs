@@ -3,9 +3,6 @@
 // names a kept notification that is due opens the program as if it was tapped.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Encodings.Web;
-using System.Text.Json;
 using Assets.SimpleAndroidNotifications.Data;
 using Assets.SimpleAndroidNotifications.Enums;
 using UnityEngine;
@@ -26,8 +23,6 @@ namespace Assets.SimpleAndroidNotifications {
       public string data { get; set; }
     }
 
-    static readonly JsonSerializerOptions readable = new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-
     static List<Scheduled> kept;
     static NotificationCallback tapped;
 
@@ -38,27 +33,18 @@ namespace Assets.SimpleAndroidNotifications {
     /// </summary>
     static List<Scheduled> Load() {
       if (kept != null) return kept;
-      string file = StoreFile();
-      kept = file != null && File.Exists(file) ? JsonSerializer.Deserialize<List<Scheduled>>(File.ReadAllText(file)) : new List<Scheduled>();
+      kept = Stored.Read<List<Scheduled>>(".notifications");
       Scheduled opened = kept.Find(n => n.id.ToString() == ConsolePlayer.settings.notification);
       if (opened != null && opened.due > DateTime.Now) Console.WriteLine("[notifications] #" + opened.id + " has not been delivered yet (due " + opened.due + ")");
       else if (opened != null) tapped = new NotificationCallback { Id = opened.id, Data = opened.data };
       return kept;
     }
 
-    static string StoreFile() {
-      return ConsolePlayer.settings.prefsFile == null ? null : ConsolePlayer.settings.prefsFile + ".notifications";
-    }
-
-    static void Save() {
-      if (StoreFile() != null) File.WriteAllText(StoreFile(), JsonSerializer.Serialize(kept, readable));
-    }
-
     public static int SendWithAppIcon(TimeSpan delay, string title, string message, string data, Color color, NotificationIcon icon, bool sound) {
       int id = 1;
       foreach (Scheduled n in Load()) id = Math.Max(id, n.id + 1);
       kept.Add(new Scheduled { id = id, delay = delay.TotalSeconds, due = DateTime.Now + delay, title = title, message = message, data = data });
-      Save();
+      Stored.Write(".notifications", kept);
       Console.WriteLine("[notifications] scheduled #" + id + " in " + (long)delay.TotalSeconds + "s \"" + title + "\": " + message + " data " + data);
       return id;
     }
@@ -72,7 +58,7 @@ namespace Assets.SimpleAndroidNotifications {
     public static void CancelAll() {
       Console.WriteLine("[notifications] cancel all: " + Load().Count + " removed");
       kept.Clear();
-      Save();
+      Stored.Write(".notifications", kept);
     }
   }
 }

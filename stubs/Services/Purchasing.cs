@@ -4,9 +4,7 @@
 // preferences (in memory without one).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json;
 
 namespace UnityEngine.Purchasing {
   public enum ProductType { NonConsumable }
@@ -79,14 +77,7 @@ namespace UnityEngine.Purchasing {
 
     /// <summary>The ids of the owned products, read on the first use of a launch.</summary>
     static List<string> Owned() {
-      if (owned != null) return owned;
-      string file = StoreFile();
-      owned = file != null && File.Exists(file) ? JsonSerializer.Deserialize<List<string>>(File.ReadAllText(file)) : new List<string>();
-      return owned;
-    }
-
-    static string StoreFile() {
-      return ConsolePlayer.settings.prefsFile == null ? null : ConsolePlayer.settings.prefsFile + ".purchases";
+      return owned ?? (owned = Stored.Read<List<string>>(".purchases"));
     }
 
     public static void Initialize(IStoreListener storeListener, ConfigurationBuilder builder) {
@@ -102,7 +93,7 @@ namespace UnityEngine.Purchasing {
     /// </summary>
     internal static void CompletePurchase(string productId) {
       if (!Owned().Contains(productId)) owned.Add(productId);
-      if (StoreFile() != null) File.WriteAllText(StoreFile(), JsonSerializer.Serialize(owned, new JsonSerializerOptions { WriteIndented = true }));
+      Stored.Write(".purchases", owned);
       Product product = store.products.WithID(productId);
       product.hasReceipt = true;
       Console.WriteLine("[store] purchase of " + productId + " completed");

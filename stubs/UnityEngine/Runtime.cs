@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace UnityEngine {
@@ -78,18 +79,15 @@ namespace UnityEngine {
       get {
         if (values != null) return values;
         values = new Dictionary<string, object>();
-        string file = ConsolePlayer.settings.prefsFile;
-        if (file != null && File.Exists(file) && new FileInfo(file).Length > 0)
-          foreach (var pair in JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(file)))
-            values[pair.Key] = pair.Value.ValueKind == JsonValueKind.Number ? pair.Value.GetInt32() : (object)pair.Value.GetString();
+        foreach (var pair in Stored.Read<Dictionary<string, JsonElement>>(""))
+          values[pair.Key] = pair.Value.ValueKind == JsonValueKind.Number ? pair.Value.GetInt32() : (object)pair.Value.GetString();
         return values;
       }
     }
 
     static void Set(string key, object value) {
       Values[key] = value;
-      if (ConsolePlayer.settings.prefsFile != null)
-        File.WriteAllText(ConsolePlayer.settings.prefsFile, JsonSerializer.Serialize(values, new JsonSerializerOptions { WriteIndented = true }));
+      Stored.Write("", values);
     }
 
     public static int GetInt(string key, int defaultValue) { return Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
@@ -97,6 +95,26 @@ namespace UnityEngine {
     public static string GetString(string key) { return GetString(key, string.Empty); }
     public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
     public static void SetString(string key, string value) { Set(key, value); }
+  }
+
+  /// <summary>
+  /// The phone's files: the preferences file that the launch names and, beside it under a suffix,
+  /// the services' stores, as readable JSON. Without a preferences file nothing is read or written.
+  /// </summary>
+  internal static class Stored {
+    static readonly JsonSerializerOptions readable = new JsonSerializerOptions { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+    static string Path(string suffix) { return ConsolePlayer.settings.prefsFile == null ? null : ConsolePlayer.settings.prefsFile + suffix; }
+
+    /// <summary>What the file holds; a missing or empty file holds nothing yet, as on a new phone.</summary>
+    internal static T Read<T>(string suffix) where T : new() {
+      string file = Path(suffix);
+      return file != null && File.Exists(file) && new FileInfo(file).Length > 0 ? JsonSerializer.Deserialize<T>(File.ReadAllText(file)) : new T();
+    }
+
+    internal static void Write(string suffix, object value) {
+      if (Path(suffix) != null) File.WriteAllText(Path(suffix), JsonSerializer.Serialize(value, readable));
+    }
   }
 
   public static class Resources {
