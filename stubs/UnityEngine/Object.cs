@@ -84,11 +84,7 @@ namespace UnityEngine {
       if (activeSelf == value) return;
       bool was = activeInHierarchy;
       activeSelf = value;
-      if (was && !activeInHierarchy) {
-        foreach (MonoBehaviour b in Scene.Behaviours(this)) b.StopAllCoroutines();
-      } else if (!was && activeInHierarchy && live) {
-        Scene.AwakeHierarchy(this);
-      }
+      Scene.ActivityChanged(this, was);
     }
 
     public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

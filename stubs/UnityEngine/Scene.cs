@@ -23,8 +23,16 @@ namespace UnityEngine {
       return roots.ToArray().Where(r => !r.isAsset && !r.destroyed).SelectMany(Walk).ToList();
     }
 
-    internal static IEnumerable<MonoBehaviour> Behaviours(GameObject root) {
-      return Walk(root).SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList();
+    /// <summary>
+    /// After a change of active flag or parent: a hierarchy that went inactive stops its
+    /// coroutines, one that became active in the live scene wakes.
+    /// </summary>
+    internal static void ActivityChanged(GameObject go, bool wasActive) {
+      if (wasActive && !go.activeInHierarchy) {
+        foreach (MonoBehaviour b in Walk(go).SelectMany(each => each.components.OfType<MonoBehaviour>()).ToList()) b.StopAllCoroutines();
+      } else if (!wasActive && go.activeInHierarchy && go.live) {
+        AwakeHierarchy(go);
+      }
     }
 
     /// <summary>Wakes every component of the active objects in the hierarchy, parents first.</summary>

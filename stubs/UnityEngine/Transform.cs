@@ -53,11 +53,7 @@ namespace UnityEngine {
       parentTransform = newParent;
       if (newParent is null) Scene.roots.Add(gameObject); else newParent.children.Add(this);
       if (worldPositionStays) { position = pos; rotation = rot; }
-      if (wasActive && !gameObject.activeInHierarchy) {
-        foreach (MonoBehaviour b in Scene.Behaviours(gameObject)) b.StopAllCoroutines();
-      } else if (!wasActive && gameObject.activeInHierarchy && gameObject.live) {
-        Scene.AwakeHierarchy(gameObject);
-      }
+      Scene.ActivityChanged(gameObject, wasActive);
     }
 
     /// <summary>Direct children by name; a path such as "Panel/Confirm" goes down one level a part.</summary>
