@@ -1,9 +1,9 @@
-// Stand-in for the MoPub ads SDK: a test network that always fills. Loads and the SDK's start
-// answer on a later frame; a shown ad plays through at once.
+// Stand-in for the MoPub ads SDK: a test network that fills every request for an ad unit and fails
+// one without. Loads and the SDK's start answer on a later frame; a shown ad plays through at once.
 using System;
 using UnityEngine;
 
-// Failure, expiry, click and leaving events are subscribed to by the game but never raised here.
+// Expiry, click, failure-to-play and leaving events are subscribed to by the game but never raised here.
 #pragma warning disable CS0067
 
 public class MoPubManager {
@@ -72,15 +72,18 @@ public class MoPubAndroid : MoPubBase {
     Console.WriteLine("[ads] load rewarded video plugins for " + string.Join(", ", adUnits ?? new string[0]));
   }
 
-  /// <summary>A request fills on the next frame, and fails then when it names no ad unit.</summary>
   public static void RequestInterstitialAd(string adUnit) {
-    Console.WriteLine("[ads] request interstitial " + adUnit + (adUnit == "" ? ": no ad unit, fails next frame" : ": loads next frame"));
-    ConsolePlayer.Later(() => { if (adUnit == "") MoPubManager.InterstitialFailed(adUnit, "no ad unit"); else MoPubManager.InterstitialLoaded(adUnit); });
+    Request("interstitial", adUnit, MoPubManager.InterstitialLoaded, MoPubManager.InterstitialFailed);
   }
 
   public static void RequestRewardedVideo(string adUnit) {
-    Console.WriteLine("[ads] request rewarded video " + adUnit + (adUnit == "" ? ": no ad unit, fails next frame" : ": loads next frame"));
-    ConsolePlayer.Later(() => { if (adUnit == "") MoPubManager.RewardedVideoFailed(adUnit, "no ad unit"); else MoPubManager.RewardedVideoLoaded(adUnit); });
+    Request("rewarded video", adUnit, MoPubManager.RewardedVideoLoaded, MoPubManager.RewardedVideoFailed);
+  }
+
+  /// <summary>A request fills on the next frame, and fails then when it names no ad unit.</summary>
+  static void Request(string format, string adUnit, Action<string> loaded, Action<string, string> failed) {
+    Console.WriteLine("[ads] request " + format + " " + adUnit + (adUnit == "" ? ": no ad unit, fails next frame" : ": loads next frame"));
+    ConsolePlayer.Later(() => { if (adUnit == "") failed(adUnit, "no ad unit"); else loaded(adUnit); });
   }
 
   public static void ShowInterstitialAd(string adUnit) {
