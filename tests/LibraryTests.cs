@@ -16,11 +16,6 @@ public class LibraryTests
         return new AdConfiguration { androidInterstitialAdUnits = interstitials, androidRewardedVideoAdUnits = videos };
     }
 
-    static int Count(string output, string line)
-    {
-        return output.Split(line).Length - 1;
-    }
-
     [Fact]
     public void AchievementsReachTheGameServicesByPlatformId()
     {
@@ -38,7 +33,7 @@ public class LibraryTests
             Achievements.SetProgress("c", 3, 5, result => progress = result);
             Achievements.ShowDialog();
             Assert.True(progress);
-            Assert.Equal(1, Count(play.Output, "[games] initialize"));
+            Assert.Equal(1, play.Count("[games] initialize"));
             Assert.Contains("[games] increment achievement achievement_c to 3/5: 3/5", play.Output);
             Assert.Contains("[games] achievements: achievement_a revealed, achievement_b unlocked, achievement_c 3/5", play.Output);
         }
@@ -99,7 +94,7 @@ public class LibraryTests
             Ads.ShowRewardedVideo(shown);
             play.player.Frame();
             Assert.Empty(results);
-            Assert.Equal(2, Count(play.Output, "[error] Calmevia.Ads: Not initalized"));
+            Assert.Equal(2, play.Count("[error] Calmevia.Ads: Not initalized"));
 
             Ads.Init(Units(null, new string[0]), ok => results.Add("init " + ok));
             play.player.Frame();
@@ -107,7 +102,7 @@ public class LibraryTests
             Ads.PreloadRewardedVideo(result => results.Add("preload " + result));
             play.player.Frame();
             Assert.Empty(results);
-            Assert.Equal(3, Count(play.Output, "[error] Calmevia.Ads: Not initalized"));
+            Assert.Equal(3, play.Count("[error] Calmevia.Ads: Not initalized"));
             Assert.DoesNotContain("[ads]", play.Output);
 
             Ads.Init(Units(new[] { "i0" }, new[] { "r0" }));
@@ -138,7 +133,7 @@ public class LibraryTests
                 Assert.Contains("Ad unit missing for index " + index + ".", printed);
             }
             Assert.Equal("i1", units.GetInterstitialAdUnit(1));
-            Assert.Equal(3, Count(play.Output, "[error]"));
+            Assert.Equal(3, play.Count("[error]"));
 
             Assert.Equal("i0", Units(new[] { "i0" }, new[] { "r0" }).GetAnyAdUnit());
             Assert.Equal("r0", Units(new string[0], new[] { "r0" }).GetAnyAdUnit());
