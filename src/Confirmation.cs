@@ -9,10 +9,11 @@ public class Confirmation : View
 
     /// <summary>
     /// Awake may also run from SetConfirm or SetCancel before Unity calls it, so the awoken flag
-    /// guards the lookups.
+    /// guards the lookups and the listeners.
     /// </summary>
     void Awake()
     {
+        if (awoken) return;
         confirm = transform.Find("Panel").Find("Confirm").GetComponent<Button>();
         cancel = transform.Find("Panel").Find("Cancel").GetComponent<Button>();
         cancel.onClick.AddListener(AudioManager.instance.ButtonSound);

@@ -639,7 +639,6 @@ public class GameManager : MonoBehaviour
         }
         
 
-        // The highscore is only updated in memory here. It is saved in the time-based AddToScore.
         score              += points;               // add score
 
         uiManager.setScore(score);                  // Update UI score
@@ -647,6 +646,7 @@ public class GameManager : MonoBehaviour
         if (score > highscore)                      // Highscore update
         {
             highscore      = score;
+            PlayerPrefs.SetInt("Highscore", highscore);
         }
     }
 

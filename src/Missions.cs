@@ -53,7 +53,7 @@ public class Missions : View
             GameObject newMission = Instantiate(itemTemplate, content);
             // Buttons are labelled by list position starting at 0, not by mission ID.
             newMission.transform.Find("Name").GetComponent<TextMeshProUGUI>().text = num.ToString();
-            newMission.transform.Find("Completed").GetComponent<Image>().color = Completed(GameManager.instance.completedMissions, mission.ID) ? Color.white : Color.green;
+            newMission.transform.Find("Completed").GetComponent<Image>().color = Completed(GameManager.instance.completedMissions, mission.ID) ? Color.green : Color.white;
             // The lambda captures this iteration's mission, so each button opens its own entry.
             newMission.GetComponent<Button>().onClick.AddListener(() => OnSelect(mission));
             newMission.transform.localScale = Vector3.one;

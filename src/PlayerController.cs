@@ -37,6 +37,11 @@ public class PlayerController : MonoBehaviour, ITriggerListener
         InputManager.onClick += OnClick;
     }
 
+    void OnDestroy()
+    {
+        InputManager.onClick -= OnClick;
+    }
+
     // Update is called once per frame
     void Update()
     {

@@ -18,9 +18,9 @@ public class PulseText : MonoBehaviour {
         // frame rate.
         currentTime += 0.016f;
         float time = currentTime % animationTime;
-        // Every other cycle mirrors the curve by sampling 1 - time.
+        // Every other cycle mirrors the curve by sampling animationTime - time.
         bool up = (Mathf.FloorToInt(currentTime / animationTime)) % 2 == 0;
-        time = up ? time : 1 - time;
+        time = up ? time : animationTime - time;
         float opacity = opacityCurve.Evaluate(time);
         Color color = text.color;
         color.a = opacity;

@@ -52,6 +52,8 @@ public class Settings : View
     public void ShowMessage (string text)
     {
         message.text = text;
+        // A fade still running from an earlier message is stopped so only the new one fades.
+        StopAllCoroutines();
         StartCoroutine(MessageFade());
     }
 

@@ -179,7 +179,7 @@ public class StageManager : MonoBehaviour
 				}
 				else
 				{
-					dirOld = dir;
+					dirOld = dir > 1 ? -1 : (dir < -1 ? 1 : dir);
 					chance = 100;
 					dirAge = 0;
 				}
@@ -286,7 +286,8 @@ public class StageManager : MonoBehaviour
 		}
 
 		// A ring is only treated as missed once the player is more than one unit past it without
-		// touching it.
+		// touching it; before the first ring is placed there is none to miss.
+		if (activeRing == null) return;
 		int ringPosition = Mathf.CeilToInt(activeRing.transform.position.x);
 		if ((ringPosition + 1) < playerXPosition && !activeRing.collided)
 		{

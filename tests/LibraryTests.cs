@@ -28,6 +28,8 @@ public class LibraryTests
             Assert.Equal(0, inits);
             play.player.Frame();
             Assert.Equal(11, inits);
+            Leaderboards.Init(() => inits += 100);
+            Assert.Equal(111, inits);
             Achievements.Reveal("a");
             Achievements.Unlock("b");
             Achievements.SetProgress("c", 3, 5, result => progress = result);
@@ -66,9 +68,8 @@ public class LibraryTests
                 call();
                 play.player.Frame();
             }
-            string[] interstitial = { "preload Successful", "show Completed", "show Dismissed" };
-            string[] video = { "preload Successful", "show Completed" };
-            Assert.Equal(interstitial.Concat(interstitial).Concat(interstitial).Concat(video).Concat(video).Concat(video), results);
+            string[] perUnit = { "preload Successful", "show Completed", "show Dismissed" };
+            Assert.Equal(Enumerable.Repeat(perUnit, 6).SelectMany(r => r), results);
             foreach (string unit in new[] { "interstitial i0", "interstitial i1", "interstitial i9", "rewarded video r0", "rewarded video r1", "rewarded video r9" })
             {
                 Assert.Contains("[ads] request " + unit + ":", play.Output);

@@ -241,7 +241,8 @@ namespace Calmevia {
     }
 
     /// <summary>
-    /// Rewarded videos report Completed only when the reward arrives, not when shown or closed.
+    /// Rewarded videos report Completed only when the reward arrives, and Dismissed when closed or
+    /// when they fail to play.
     /// </summary>
     private static void OnRewardedVideoShown(string adUnitId) {
       rewardedVideoReady = false;
@@ -251,6 +252,7 @@ namespace Calmevia {
 
     private static void OnRewardedVideoFailedToPlay(string adUnitId, string errorMsg) {
       rewardedVideoReady = false;
+      showRewardedVideoCallback.SafeInvoke(Show.Dismissed);
     }
 
     private static void OnRewardedVideoReceivedReward(string adUnitId, string label, float amount) {
@@ -260,6 +262,7 @@ namespace Calmevia {
 
     private static void OnRewardedVideoClosed(string adUnitId) {
       rewardedVideoReady = false;
+      showRewardedVideoCallback.SafeInvoke(Show.Dismissed);
     }
 
     private static void OnRewardedVideoLeavingApplication(string adUnitId) {

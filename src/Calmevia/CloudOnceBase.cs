@@ -8,11 +8,12 @@ namespace Calmevia {
         static List<Action> OnInitCallbacks = new List<Action>();
 
         /// <summary>
-        /// Callbacks are queued on every call, but CloudOnce is initialized only on the first.
+        /// Callbacks are queued until CloudOnce is initialized, which starts only on the first call;
+        /// after that they run at once.
         /// </summary>
         protected static void InitCloud(Action onComplete) {
             if (onComplete != null) {
-                OnInitCallbacks.Add(onComplete);
+                if (initialized) onComplete(); else OnInitCallbacks.Add(onComplete);
             }
 
             if (initStarted) return;
@@ -26,6 +27,7 @@ namespace Calmevia {
         /// again.
         /// </summary>
         static void OnCloudInit() {
+            initialized = true;
             foreach(var onInitCallback in OnInitCallbacks) {
                 onInitCallback();
             };
