@@ -55,13 +55,13 @@ public class CustomizeController : View
                 firstTab = tab;
                 count++;
             }
-            GameObject temp = Instantiate(tabGroupParent, transform);
-            tabGroups.Add(customization, temp.transform.Find("Content").gameObject);
-            tabPages.Add(temp.transform.Find("Content").gameObject, -1);
-            tabPageNumber.Add(temp.transform.Find("Content").gameObject, 1);
+            GameObject tabGroup = Instantiate(tabGroupParent, transform);
+            tabGroups.Add(customization, tabGroup.transform.Find("Content").gameObject);
+            tabPages.Add(tabGroup.transform.Find("Content").gameObject, -1);
+            tabPageNumber.Add(tabGroup.transform.Find("Content").gameObject, 1);
             // Places each group second to last among its siblings so the last sibling stays on
             // top.
-            temp.transform.SetSiblingIndex(temp.transform.parent.childCount - 2);
+            tabGroup.transform.SetSiblingIndex(tabGroup.transform.parent.childCount - 2);
 
             tab.GetComponent<Button>().onClick.AddListener(() => SelectTab(customization, tab));
         }

@@ -142,17 +142,17 @@ public class GameManager : MonoBehaviour
 
     #region Comparators
 
-    private class Comparator : IComparer<IPurchaseable> {
-        public Comparator() {}
+    private class PriceComparator : IComparer<IPurchaseable> {
+        public PriceComparator() {}
 
         public int Compare(IPurchaseable x, IPurchaseable y){
             return x.GetPrice () - y.GetPrice ();
         }
     }
 
-    private class Comparator2 : IComparer<IStatement>
+    private class NumberComparator : IComparer<IStatement>
     {
-        public Comparator2(){}
+        public NumberComparator(){}
 
         public int Compare(IStatement x, IStatement y)
         {
@@ -181,7 +181,7 @@ public class GameManager : MonoBehaviour
         missions = Array.FindAll(missions, c => (c.enabled == true));
         // Missions are ordered by GetNumber ascending. The comparers subtract, so very large
         // opposite-sign values could overflow and misorder.
-        Array.Sort(missions, new Comparator2());
+        Array.Sort(missions, new NumberComparator());
                 
         completedMissionsStr = PlayerPrefs.GetString("MissionsCompleted", String.Empty);
         // Each completion is appended with a leading space, so empty entries are dropped and a
@@ -202,8 +202,8 @@ public class GameManager : MonoBehaviour
 
         // Bodies and trails are sorted by price ascending, so shop order and the saved indices
         // depend on prices, not on asset names.
-        Array.Sort(customBodies, new Comparator());
-        Array.Sort(customTrails, new Comparator());
+        Array.Sort(customBodies, new PriceComparator());
+        Array.Sort(customTrails, new PriceComparator());
 
         #endregion
         previewPad        = GameObject.FindGameObjectWithTag("PreviewPad").transform;
@@ -326,9 +326,9 @@ public class GameManager : MonoBehaviour
 
         // -1 marks a first run. The interstitial then waits for the initial delay, and after that
         // the saved DateTime binary is reused across sessions.
-        long temp = Convert.ToInt64(PlayerPrefs.GetString("interstitalStamp", "-1"));
+        long stamp = Convert.ToInt64(PlayerPrefs.GetString("interstitalStamp", "-1"));
 
-        if (temp == -1) {
+        if (stamp == -1) {
             timeStampInterstitial = DateTime.Now.AddSeconds(ThirdPartyHelper.instance.parseHelper.interstitialIntitialDelay);
             PlayerPrefs.SetString("interstitalStamp", timeStampInterstitial.ToBinary().ToString());
         } else {
@@ -751,16 +751,16 @@ public class GameManager : MonoBehaviour
     #region Calmevia Integration - Advertisement
 
     public void PreloadInterstitial(){
-        Calmevia.Ads.PreloadInterstitial(area => {
-            if (area == Calmevia.Ads.Preload.Successful) {
+        Calmevia.Ads.PreloadInterstitial(preloadResult => {
+            if (preloadResult == Calmevia.Ads.Preload.Successful) {
                 interstitialLoaded = true;
             }
         });
     }
 
     public void PreloadRewardedVideo() {
-        Calmevia.Ads.PreloadRewardedVideo(area => {
-            if (area == Calmevia.Ads.Preload.Successful) {
+        Calmevia.Ads.PreloadRewardedVideo(preloadResult => {
+            if (preloadResult == Calmevia.Ads.Preload.Successful) {
                 rewardedVideoLoaded = true;
             }
         });

@@ -41,8 +41,8 @@ public class ShowRoomUI : View
 
     void Start()
     {
-        int firsted = 1;
-        GameObject first = null;
+        int tabCount = 1;
+        GameObject firstTab = null;
 
         foreach (string customization in allCustomizations)
         {
@@ -50,19 +50,19 @@ public class ShowRoomUI : View
             tab.name = customization;
             tab.GetComponentInChildren<Text>().text = customization;
             // Keeps the first tab created so it can be selected once setup ends.
-            if (firsted == 1)
+            if (tabCount == 1)
             {
-                first = tab;
-                ++firsted;
+                firstTab = tab;
+                ++tabCount;
             }
 
-            GameObject tab_group = Instantiate(tabGroupParent, transform) as GameObject;
-            tabGroups.Add(customization, tab_group.transform.Find("Content").gameObject);
-            tabPages.Add(tab_group.transform.Find("Content").gameObject, -1);
-            tabPageNumber.Add(tab_group.transform.Find("Content").gameObject, 1);
+            GameObject tabGroup = Instantiate(tabGroupParent, transform) as GameObject;
+            tabGroups.Add(customization, tabGroup.transform.Find("Content").gameObject);
+            tabPages.Add(tabGroup.transform.Find("Content").gameObject, -1);
+            tabPageNumber.Add(tabGroup.transform.Find("Content").gameObject, 1);
             // Places each new group just before the last child of its parent, so that last child
             // stays drawn on top.
-            tab_group.transform.SetSiblingIndex(tab_group.transform.parent.childCount - 2);
+            tabGroup.transform.SetSiblingIndex(tabGroup.transform.parent.childCount - 2);
 
             // The lambda captures this loop's string and tab, so each button selects its own
             // group.
@@ -157,7 +157,7 @@ public class ShowRoomUI : View
         Destroy(tabGroupParent);
         Destroy(tabItemTemplate);
         // Starts on the first type; this also positions the preview camera for that type.
-        SelectTab(allCustomizations[0], first);
+        SelectTab(allCustomizations[0], firstTab);
     }
 
     bool unlockedCustomization(string[] array, string ID)

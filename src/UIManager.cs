@@ -114,9 +114,9 @@ public class UIManager : MonoBehaviour {
 
 		// A missing key defaults to "-1", which marks first launch; any stored value is a
 		// DateTime.ToBinary tick string.
-		long dState = Convert.ToInt64(PlayerPrefs.GetString("sysString", "-1"));
+		long stamp = Convert.ToInt64(PlayerPrefs.GetString("sysString", "-1"));
 
-		if (dState != -1)
+		if (stamp != -1)
 			dateShown = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("sysString")));
 		else {
 			// On first launch the rate-us clock starts now, so the first prompt waits the full
@@ -135,8 +135,8 @@ public class UIManager : MonoBehaviour {
 			GameManager.instance.RestartGame();
 	}
 
-	public void rateDismiss (bool finished) {
-		rated = finished;
+	public void rateDismiss (bool accepted) {
+		rated = accepted;
 		PlayerPrefs.SetInt("rated", rated ? 1 : 0);
 	}
 

@@ -22,10 +22,10 @@ namespace Calmevia {
     /// Returns null when the app was not opened from a notification.
     /// </summary>
     public NotificationData Callback() {
-      var flutterDialogCallback = NotificationManager.GetNotificationCallback();
+      var notificationCallback = NotificationManager.GetNotificationCallback();
 
-      if (flutterDialogCallback != null) {
-        return JsonUtility.FromJson<NotificationData>(flutterDialogCallback.Data);
+      if (notificationCallback != null) {
+        return JsonUtility.FromJson<NotificationData>(notificationCallback.Data);
       }
 
       return null;
