@@ -162,7 +162,7 @@ public class CustomizeController : View
             StartCoroutine(TransitionTabs());
         }
 
-        (transform.Find("Tabs").Find("EarnGems") as RectTransform).SetAsLastSibling();
+        transform.Find("Tabs").Find("EarnGems").SetAsLastSibling();
     }
 
     public void CheckConnection()
@@ -254,9 +254,8 @@ public class CustomizeController : View
         select.transform.parent.GetComponent<Button>().onClick.AddListener(() => Purchased(select, custom));
         select.transform.parent.Find("Info").gameObject.SetActive(false);
         RectTransform rect = select.transform.parent.Find("Icon").GetComponent<RectTransform>();
-        RectTransform rectz = rect.GetComponent<RectTransform>();
-        rectz.localPosition -= Vector3.up * 18;
-        rect.GetComponent<RectTransform>().sizeDelta += Vector2.one * 25;
+        rect.localPosition -= Vector3.up * 18;
+        rect.sizeDelta += Vector2.one * 25;
         rect.GetComponent<Image>().color = Color.white;
         Purchased(select, custom, true);
     }

@@ -477,7 +477,7 @@ public class GameManager : MonoBehaviour
         // startup ChangeTrail creates the first one.
         if (previewTrail != null)
         {
-            previewTrail = skinPreview.SpawnTrail(customTrails[currentTrailType].trail.gameObject);
+            previewTrail = skinPreview.SpawnTrail(customTrails[currentTrailType].trail);
             if (skinPreview.name.Contains("airplane") && previewTrail.name.Contains("Torch")) {
                 // The torch trail is scaled down to fit the airplane preview. This check is
                 // repeated in LoadTrailPreview and must stay identical there.
@@ -493,8 +493,7 @@ public class GameManager : MonoBehaviour
         {
             Destroy(previewTrail.gameObject);
         }
-        GameObject tempTrail = customTrails[currentTrailType].trail;
-        previewTrail = skinPreview.SpawnTrail(tempTrail.gameObject);
+        previewTrail = skinPreview.SpawnTrail(customTrails[currentTrailType].trail);
         if (skinPreview.name.Contains("airplane") && previewTrail.name.Contains("Torch"))
         {
             previewTrail.localScale *= 0.1475f;
@@ -726,15 +725,15 @@ public class GameManager : MonoBehaviour
 
         if (body)
         {
-            Skin temp   = (Skin) customBodies.GetValue(customBody);
-            id          = temp.ID;
-            name        = temp.displayName;
+            Skin skin   = customBodies[customBody];
+            id          = skin.ID;
+            name        = skin.displayName;
         }
         else
         {
-            Trail temp  = (Trail)customTrails.GetValue(customTrail);
-            id          = temp.ID;
-            name        = temp.displayName;
+            Trail trail = customTrails[customTrail];
+            id          = trail.ID;
+            name        = trail.displayName;
         }
 
         return id + "_" + name;

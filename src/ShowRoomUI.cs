@@ -46,7 +46,7 @@ public class ShowRoomUI : View
 
         foreach (string customization in allCustomizations)
         {
-            GameObject tab = Instantiate(tabTemplate, tabsParent.transform) as GameObject;
+            GameObject tab = Instantiate(tabTemplate, tabsParent.transform);
             tab.name = customization;
             tab.GetComponentInChildren<Text>().text = customization;
             // Keeps the first tab created so it can be selected once setup ends.
@@ -56,7 +56,7 @@ public class ShowRoomUI : View
                 ++tabCount;
             }
 
-            GameObject tabGroup = Instantiate(tabGroupParent, transform) as GameObject;
+            GameObject tabGroup = Instantiate(tabGroupParent, transform);
             tabGroups.Add(customization, tabGroup.transform.Find("Content").gameObject);
             tabPages.Add(tabGroup.transform.Find("Content").gameObject, -1);
             tabPageNumber.Add(tabGroup.transform.Find("Content").gameObject, 1);
@@ -216,9 +216,8 @@ public class ShowRoomUI : View
         select.transform.parent.Find("Price").gameObject.SetActive(false);
 
         RectTransform icon = select.transform.parent.Find("Icon").GetComponent<RectTransform>();
-        RectTransform rectTrans = icon.GetComponent<RectTransform>();
-        rectTrans.localPosition = rectTrans.localPosition - Vector3.up * 18f;
-        icon.GetComponent<RectTransform>().sizeDelta += Vector2.one * 25f;
+        icon.localPosition = icon.localPosition - Vector3.up * 18f;
+        icon.sizeDelta += Vector2.one * 25f;
         icon.GetComponent<Image>().color = Color.white;
         // Passes unlock as false, so this call plays the plain button sound and passes false on.
         Purchased(select, custom, false);

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Shop item asset for a trail prefab. Its ID is kept unique like a Skin's.
 /// </summary>
-[CreateAssetMenu(fileName = "Trail", menuName = ("Trail"))]
+[CreateAssetMenu(fileName = "Trail", menuName = "Trail")]
 public class Trail : ScriptableObject, IPurchaseable
 {
     [UniqueIdentifier]
