@@ -254,7 +254,7 @@ public class GameManager : MonoBehaviour
             unlockedTrails[i] = temp[i];
         }
 
-        // setup helicopter base default [USING I3: ITERATION STRUCTURES]
+        // setup helicopter base default
 
         int index = -1;
         // The search has no bound. If the saved ID is not among the enabled bodies, index runs
